@@ -1,0 +1,12 @@
+using Encompass;
+
+namespace Shmup.Components
+{
+    /// <summary>
+    /// Holds the single value bomb.
+    /// </summary>
+    public struct BombComponent : IComponent
+    {
+        public int bomb;
+    }
+}

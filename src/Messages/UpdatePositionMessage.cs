@@ -1,0 +1,15 @@
+using System.Numerics;
+using Encompass;
+using MoonTools.Core.Structs;
+
+namespace Shmup.Messages
+{
+    /// <summary>
+    /// Relative move; TransformEngine adds up several in one frame.
+    /// </summary>
+    public struct UpdatePositionMessage : IMessage
+    {
+        public Entity entity;
+        public Vector2 deltaPosition;
+    }
+}
