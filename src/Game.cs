@@ -13,6 +13,7 @@ using Shmup.Engines;
 using Shmup.Components;
 using Shmup.Messages;
 using Shmup.Renderers;
+using Action = Shmup.Messages.Action;
 
 namespace Shmup
 {
@@ -60,7 +61,7 @@ namespace Shmup
         /// Throws KeyNotFoundException for a name with no matching .xnb file in
         /// Content/bin/sprites.
         /// </summary>
-        public static (Texture2D, int, float) GetSprite(string filename)
+        public static (Texture2D sheet, int frames, float frameTime) GetSprite(string filename)
         {
             return sprites[filename];
         }

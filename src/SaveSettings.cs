@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Xml;
 using System.IO;
+using Action = Shmup.Messages.Action;
 
 namespace Shmup
 {

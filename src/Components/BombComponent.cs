@@ -8,5 +8,7 @@ namespace Shmup.Components
     public struct BombComponent : IComponent
     {
         public int bomb;
+
+        public BombComponent(int bomb) { this.bomb = bomb; }
     }
 }

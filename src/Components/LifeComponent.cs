@@ -8,5 +8,7 @@ namespace Shmup.Components
     public struct LifeComponent : IComponent
     {
         public int life;
+
+        public LifeComponent(int life) { this.life = life; }
     }
 }

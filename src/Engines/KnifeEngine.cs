@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 using MoonTools.Core.Structs;
 using Shmup.Components;
 using Shmup.Messages;
-using Shmup.Misc;
 using Vector2 = System.Numerics.Vector2;
 
 namespace Shmup.Engines

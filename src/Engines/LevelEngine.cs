@@ -1,7 +1,6 @@
 using Encompass;
 using Shmup.Components;
 using Shmup.Messages;
-using Shmup.Misc;
 using System;
 using System.Collections.Generic;
 using System.Linq;

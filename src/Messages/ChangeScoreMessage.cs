@@ -8,5 +8,7 @@ namespace Shmup.Messages
     public struct ChangeScoreMessage : IMessage
     {
         public int amount;
+
+        public ChangeScoreMessage(int amount) { this.amount = amount; }
     }
 }

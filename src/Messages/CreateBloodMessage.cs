@@ -12,5 +12,12 @@ namespace Shmup.Messages
         public int amount;
         public Position2D position;
         public float maxVelocity;
+
+        public CreateBloodMessage(int amount, Position2D position, float maxVelocity)
+        {
+            this.amount = amount;
+            this.position = position;
+            this.maxVelocity = maxVelocity;
+        }
     }
 }

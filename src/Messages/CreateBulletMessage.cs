@@ -19,5 +19,17 @@ namespace Shmup.Messages
         public float frameTime;
         public Damages damages;
         public float speed;
+
+        public CreateBulletMessage(Entity owner, Damages damages, Vector2 direction, Position2D position, float speed, Texture2D sprite, int frames, float frameTime)
+        {
+            this.owner = owner;
+            this.damages = damages;
+            this.direction = direction;
+            this.position = position;
+            this.speed = speed;
+            this.sprite = sprite;
+            this.frames = frames;
+            this.frameTime = frameTime;
+        }
     }
 }

@@ -3,6 +3,7 @@ using Encompass;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using MoonTools.Core.Structs;
+using Vector2 = System.Numerics.Vector2;
 
 namespace Shmup.Messages
 {
@@ -22,5 +23,28 @@ namespace Shmup.Messages
         public float frameTime;
         public int frames;
         public bool render;
+
+        public CreateSpriteMessage(Entity entity, Texture2D texture, Position2D position, Color color, int layer, int frames, float frameTime)
+            : this(entity, position, texture, Vector2.One, 0, frames, frameTime, layer)
+        {
+            this.color = color;
+        }
+
+        /// <summary>
+        /// Colour white, rendered.
+        /// </summary>
+        public CreateSpriteMessage(Entity entity, Position2D position, Texture2D texture, Vector2 scale, int frame, int frames, float frameTime, int layer)
+        {
+            this.entity = entity;
+            this.position = position;
+            this.texture = texture;
+            this.scale = scale;
+            this.frame = frame;
+            this.frames = frames;
+            this.frameTime = frameTime;
+            this.layer = layer;
+            color = Color.White;
+            render = true;
+        }
     }
 }

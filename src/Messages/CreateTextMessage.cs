@@ -13,5 +13,13 @@ namespace Shmup.Messages
         public SpriteFont font;
         public string text;
         public Position2D position;
+
+        public CreateTextMessage(Entity entity, SpriteFont font, string text, Position2D position)
+        {
+            this.entity = entity;
+            this.font = font;
+            this.text = text;
+            this.position = position;
+        }
     }
 }

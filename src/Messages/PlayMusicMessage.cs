@@ -8,5 +8,7 @@ namespace Shmup.Messages
     public struct PlayMusicMessage : IMessage
     {
         public string name;
+
+        public PlayMusicMessage(string name) { this.name = name; }
     }
 }

@@ -8,5 +8,7 @@ namespace Shmup.Messages
     public struct PlaySoundMessage : IMessage
     {
         public string name;
+
+        public PlaySoundMessage(string name) { this.name = name; }
     }
 }

@@ -10,5 +10,11 @@ namespace Shmup.Messages
     {
         public Vector2 scale;
         public Entity entity;
+
+        public SetScaleMessage(Entity entity, Vector2 scale)
+        {
+            this.entity = entity;
+            this.scale = scale;
+        }
     }
 }

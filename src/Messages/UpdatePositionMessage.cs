@@ -11,5 +11,11 @@ namespace Shmup.Messages
     {
         public Entity entity;
         public Vector2 deltaPosition;
+
+        public UpdatePositionMessage(Entity entity, Vector2 deltaPosition)
+        {
+            this.entity = entity;
+            this.deltaPosition = deltaPosition;
+        }
     }
 }

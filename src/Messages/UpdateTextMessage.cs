@@ -10,5 +10,11 @@ namespace Shmup.Messages
     {
         public Entity entity;
         public string text;
+
+        public UpdateTextMessage(Entity entity, string text)
+        {
+            this.entity = entity;
+            this.text = text;
+        }
     }
 }

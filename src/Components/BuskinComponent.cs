@@ -1,0 +1,9 @@
+using Encompass;
+
+namespace Shmup.Components
+{
+    /// <summary>
+    /// Marks a buskin enemy.
+    /// </summary>
+    public struct BuskinComponent : IComponent { }
+}

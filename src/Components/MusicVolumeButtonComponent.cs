@@ -1,0 +1,9 @@
+using Encompass;
+
+namespace Shmup.Components
+{
+    /// <summary>
+    /// Marks the MUSIC row of the options menu.
+    /// </summary>
+    public struct MusicVolumeButtonComponent : IComponent { }
+}

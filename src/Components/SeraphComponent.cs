@@ -1,0 +1,9 @@
+using Encompass;
+
+namespace Shmup.Components
+{
+    /// <summary>
+    /// Marks the Seraph boss.
+    /// </summary>
+    public struct SeraphComponent : IComponent { }
+}

@@ -1,0 +1,9 @@
+using Encompass;
+
+namespace Shmup.Components
+{
+    /// <summary>
+    /// Marks the Giant Shrimp boss.
+    /// </summary>
+    public struct ShrimpComponent : IComponent { }
+}
