@@ -179,7 +179,7 @@ namespace Encompass
 
     public class World
     {
-        readonly WorldState state;
+        internal readonly WorldState state;
         readonly List<Engine> engines;
         readonly List<GeneralRenderer> renderers;
 
