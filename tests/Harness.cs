@@ -66,6 +66,20 @@ namespace Shmup.Tests
             .Select(t => t.Value.text).ToList();
 
         /// <summary>
+        /// The menu text that pulses bigger, as the chosen one does.
+        /// </summary>
+        public string Chosen()
+        {
+            for (var i = 0; i < 20; i++)
+            {
+                Frames(1);
+                var big = All<Components.TextComponent>().Where(t => All<Components.TransformComponent>()[t.Key].transform.Scale.X > 1).ToList();
+                if (big.Count > 0) return Assert.Single(big).Value.text;
+            }
+            return null;
+        }
+
+        /// <summary>
         /// How many pixels of the 300x400 game screen have this colour.
         /// </summary>
         public static int Pixels(Color color, Microsoft.Xna.Framework.Rectangle? area = null)
@@ -76,10 +90,16 @@ namespace Shmup.Tests
             return data.Count(c => c == color);
         }
 
+        /// <summary>
+        /// Leaves the game undisposed and referenced: disposing shuts OpenAL down for good, and
+        /// the finalizers of a collected game's graphics crash the process.
+        /// </summary>
         public void Dispose()
         {
             Hold();
-            game.Dispose();
+            kept.Add(game);
         }
+
+        static readonly List<Game> kept = new List<Game>();
     }
 }

@@ -205,9 +205,9 @@ namespace Shmup.Engines
 
                 SendMessage(new UpdateTextMessage(musicButtonEntity, $"MUSIC: {options.musicVolume}"));
                 SendMessage(new UpdateTextMessage(sfxButtonEntity, $"SFX: {options.sfxVolume}"));
-                // Restores the label every frame, overwriting the rebinding prompt once rebinding
-                // ends.
-                SendMessage(new UpdateTextMessage(controlsButtonEntity, $"REBIND CONTROLS"));
+                // Restores the label every frame once rebinding ends; while it runs, the prompt
+                // sent above stays.
+                if (!options.rebinding) SendMessage(new UpdateTextMessage(controlsButtonEntity, $"REBIND CONTROLS"));
 
 
             }
