@@ -58,7 +58,6 @@ namespace Encompass
         readonly Dictionary<Type, IDictionary> components = new Dictionary<Type, IDictionary>();
         readonly Dictionary<Type, IList> messages = new Dictionary<Type, IList>();
         readonly List<System.Action> pending = new List<System.Action>();
-        readonly HashSet<Entity> destroyed = new HashSet<Entity>();
 
         public WorldState(int capacity) { this.capacity = capacity; }
 
@@ -82,7 +81,7 @@ namespace Encompass
 
         public void Set<T>(Entity entity, T component) where T : struct
         {
-            if (!destroyed.Contains(entity)) Store<T>()[entity] = component;
+            if (live.Contains(entity.ID)) Store<T>()[entity] = component;
         }
 
         public void Remove<T>(Entity entity) where T : struct => Store<T>().Remove(entity);
@@ -90,7 +89,6 @@ namespace Encompass
         public void Destroy(Entity entity)
         {
             foreach (IDictionary store in components.Values) store.Remove(entity);
-            destroyed.Add(entity);
             if (live.Remove(entity.ID)) freeIDs.Enqueue(entity.ID);
         }
 
@@ -110,14 +108,13 @@ namespace Encompass
             messages.TryGetValue(typeof(T), out var list) ? (List<T>)list : new List<T>();
 
         /// <summary>
-        /// Ends an Update: the deferred writes land in the order called, a destroyed entity takes
-        /// no more writes in this frame, and all messages are dropped.
+        /// Ends an Update: the deferred writes land in the order called (a destroyed entity takes
+        /// no more until its ID is handed out again), and all messages are dropped.
         /// </summary>
         public void EndFrame()
         {
             foreach (var write in pending) write();
             pending.Clear();
-            destroyed.Clear();
             foreach (var list in messages.Values) list.Clear();
         }
     }

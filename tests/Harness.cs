@@ -14,30 +14,49 @@ namespace Shmup.Tests
 {
     /// <summary>
     /// The real game, run frame by frame in this process (under Xvfb), from the test output folder
-    /// as its working directory. One at a time: MonoGame runs one Game per process.
+    /// as its working directory. Each frame is one Update and Draw of exactly 1/60 s, however long
+    /// it takes to run.
     /// </summary>
     sealed class Play : IDisposable
     {
         static readonly MethodInfo setKeys = typeof(Keyboard).GetMethod("SetKeys", BindingFlags.NonPublic | BindingFlags.Static);
+        static readonly TimeSpan frame = TimeSpan.FromSeconds(1 / 60.0);
 
-        public readonly Game game;
+        public readonly SteppedGame game;
+        TimeSpan time = frame;
 
         public Play(bool freshSettings = true)
         {
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
             if (freshSettings) File.Delete("options.xml");
             Hold();
-            game = new Game();
+            game = new SteppedGame();
             game.RunOneFrame();
         }
 
         /// <summary>
-        /// Runs frames of 1/60 s with these keys down.
+        /// A new game with a run started from the title menu (PLAY), its ship in place.
+        /// </summary>
+        public static Play Run()
+        {
+            var play = new Play();
+            play.Frames(2);
+            play.Frames(1, Keys.Z);
+            play.Frames(2);
+            return play;
+        }
+
+        /// <summary>
+        /// Runs frames with these keys down.
         /// </summary>
         public void Frames(int count, params Keys[] keys)
         {
             Hold(keys);
-            for (var i = 0; i < count; i++) game.RunOneFrame();
+            for (var i = 0; i < count; i++)
+            {
+                time += frame;
+                game.Step(new GameTime(time, frame));
+            }
         }
 
         /// <summary>
@@ -53,6 +72,40 @@ namespace Shmup.Tests
         }
 
         public static void Hold(params Keys[] keys) => setKeys.Invoke(null, new object[] { keys.ToList() });
+
+        /// <summary>
+        /// Hands a message to the engines of the next frame.
+        /// </summary>
+        public void Send<T>(T message) where T : struct => Game.world.state.Send(message);
+
+        /// <summary>
+        /// Changes the one component of this type, between frames.
+        /// </summary>
+        public void Change<T>(Func<T, T> change) where T : struct
+        {
+            var entity = All<T>().Keys.Single();
+            All<T>()[entity] = change(All<T>()[entity]);
+        }
+
+        /// <summary>
+        /// Runs frames with the enemies cleared away before each, so that none hits the ship.
+        /// </summary>
+        public void FramesWithoutEnemies(int count, params Keys[] keys)
+        {
+            for (var i = 0; i < count; i++)
+            {
+                foreach (var enemy in All<Components.EnemyComponent>().Keys.ToList()) Game.world.state.Destroy(enemy);
+                Frames(1, keys);
+            }
+        }
+
+        public Entity Player => All<Components.PlayerComponent>().Keys.Single();
+
+        public Vector2 Position(Entity entity)
+        {
+            var position = All<Components.TransformComponent>()[entity].transform.Position;
+            return new Vector2(position.X, position.Y);
+        }
 
         public Dictionary<Entity, T> All<T>() where T : struct => Game.world.state.Store<T>();
 
@@ -101,5 +154,18 @@ namespace Shmup.Tests
         }
 
         static readonly List<Game> kept = new List<Game>();
+    }
+
+    class SteppedGame : Game
+    {
+        public void Step(GameTime gameTime)
+        {
+            Update(gameTime);
+            if (BeginDraw())
+            {
+                Draw(gameTime);
+                EndDraw();
+            }
+        }
     }
 }
