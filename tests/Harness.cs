@@ -88,13 +88,16 @@ namespace Shmup.Tests
         }
 
         /// <summary>
-        /// Runs frames with the enemies cleared away before each, so that none hits the ship.
+        /// Runs frames with the enemies (bosses aside) and their bullets cleared away before each,
+        /// so that none hits the ship; what a frame makes is there after it.
         /// </summary>
-        public void FramesWithoutEnemies(int count, params Keys[] keys)
+        public void Calm(int count, params Keys[] keys)
         {
             for (var i = 0; i < count; i++)
             {
-                foreach (var enemy in All<Components.EnemyComponent>().Keys.ToList()) Game.world.state.Destroy(enemy);
+                var enemies = All<Components.EnemyComponent>().Keys.Where(e => !All<Components.BossComponent>().ContainsKey(e));
+                var bullets = All<Components.BulletComponent>().Where(b => b.Value.damages == Components.Damages.Player).Select(b => b.Key);
+                foreach (var entity in enemies.Concat(bullets).ToList()) Game.world.state.Destroy(entity);
                 Frames(1, keys);
             }
         }

@@ -124,12 +124,12 @@ namespace Shmup.Tests
             var ship = play.Position(play.Player);
             play.Send(new CreateBloodMessage(20, new Position2D(ship.X, ship.Y - 40), 0));
             play.Send(new CreateBloodMessage(5, new Position2D(ship.X - 120, 100), 0));
-            play.FramesWithoutEnemies(20);
+            play.Calm(20);
             Assert.Equal(20, play.One<PlayerComponent>().blood);
             Assert.True(Play.Pixels(new Color(190, 38, 51)) > 0);
             Assert.Equal(5, play.All<BloodComponent>().Count);
 
-            play.FramesWithoutEnemies(120);
+            play.Calm(120);
             Assert.Empty(play.All<BloodComponent>());
             Assert.Equal(20, play.One<PlayerComponent>().blood);
         }
@@ -151,7 +151,7 @@ namespace Shmup.Tests
             for (var i = 0; i < 300 && play.All<PowerupComponent>().ContainsKey(powerup); i++)
             {
                 before = Counts();
-                play.FramesWithoutEnemies(1, Toward(play.Position(play.Player).X, play.Position(powerup).X, Keys.Up));
+                play.Calm(1, Toward(play.Position(play.Player).X, play.Position(powerup).X, Keys.Up));
             }
             play.Frames(1);
 
@@ -177,7 +177,7 @@ namespace Shmup.Tests
             Assert.Equal(new[] { 0, 1 }, play.All<LifeComponent>().Values.Select(l => l.life).OrderBy(l => l));
             Assert.True(play.All<FlickerComponent>().ContainsKey(ship));
             Assert.False(play.All<ShapeComponent>()[ship].colliding);
-            play.FramesWithoutEnemies(125);
+            play.Calm(125);
             Assert.True(play.All<ShapeComponent>()[ship].colliding);
             Assert.False(play.All<FlickerComponent>().ContainsKey(ship));
 

@@ -96,9 +96,9 @@ namespace Shmup.Engines
             {
                 updatePositionMessage.deltaPosition = System.Numerics.Vector2.UnitY * 150 * (float)dt;
             }
-            else if (fireTimer >= fireTime)
+            // It fires only while a player exists, as Death does.
+            else if (fireTimer >= fireTime && SomeComponent<PlayerComponent>())
             {
-                // Assumes a player exists whenever the triangle fires.
                 var (_, playerEntity) = ReadComponentIncludingEntity<PlayerComponent>();
                 var pTransform = GetComponent<TransformComponent>(playerEntity);
 
@@ -109,7 +109,7 @@ namespace Shmup.Engines
 
                 // Pattern chosen by number: 0 is a triangle aimed at the player, 1 a ring, 2 an
                 // aimed circle, 3 a fan.
-                var pattern = RNG.GetInt(0, 3);
+                var pattern = RNG.GetInt(0, 4);
 
                 switch (pattern)
                 {
