@@ -126,6 +126,8 @@ namespace Shmup.Tests
             play.Frames(2);
             Assert.Empty(play.All<VictoryComponent>());
             Assert.Single(play.All<PlayerComponent>());
+            Assert.Equal(3, play.All<LifeComponent>().Count);
+            Assert.Equal(3, play.All<BombComponent>().Count);
             Assert.Equal("GIANT SHRIMP", play.All<BossComponent>()[Summon(play)].displayName);
         }
 

@@ -5,10 +5,11 @@ using Shmup.Messages;
 namespace Shmup.Engines
 {
     /// <summary>
-    /// On victory, creates a marker entity carrying VictoryComponent and destroys the player.
+    /// On victory, creates a marker entity carrying VictoryComponent and destroys the player and
+    /// its life and bomb icons.
     /// </summary>
     [Receives(typeof(VictoryMessage))]
-    [Reads(typeof(PlayerComponent))]
+    [Reads(typeof(PlayerComponent), typeof(LifeComponent), typeof(BombComponent))]
     [Writes(typeof(VictoryComponent))]
     public class VictoryEngine : Engine
     {
@@ -28,6 +29,8 @@ namespace Shmup.Engines
 
                 var (_, entity) = ReadComponentIncludingEntity<PlayerComponent>();
                 Destroy(entity);
+                foreach (var (_, icon) in ReadComponentsIncludingEntity<LifeComponent>()) Destroy(icon);
+                foreach (var (_, icon) in ReadComponentsIncludingEntity<BombComponent>()) Destroy(icon);
             }
         }
     }
