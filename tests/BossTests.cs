@@ -17,14 +17,14 @@ namespace Shmup.Tests
     {
         static readonly string[] names = { "GIANT SHRIMP", "THE SUN", "DEATH", "THE SERAPH", "GOD" };
 
-        static Entity Summon(Play play)
+        internal static Entity Summon(Play play)
         {
             play.Send(new CreateBossMessage());
             play.Calm(1);
             return play.All<BossComponent>().Keys.Single();
         }
 
-        static void Kill(Play play, Entity boss)
+        internal static void Kill(Play play, Entity boss)
         {
             play.Send(new DamageEnemyMessage { entity = boss, amount = play.All<EnemyComponent>()[boss].hitPoints });
             play.Calm(3);

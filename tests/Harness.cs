@@ -88,6 +88,11 @@ namespace Shmup.Tests
         }
 
         /// <summary>
+        /// Where Calm clears enemies: those below this height.
+        /// </summary>
+        public float clearBelow = float.NegativeInfinity;
+
+        /// <summary>
         /// Runs frames with the enemies (bosses aside) and their bullets cleared away before each,
         /// so that none hits the ship; what a frame makes is there after it.
         /// </summary>
@@ -95,7 +100,7 @@ namespace Shmup.Tests
         {
             for (var i = 0; i < count; i++)
             {
-                var enemies = All<Components.EnemyComponent>().Keys.Where(e => !All<Components.BossComponent>().ContainsKey(e));
+                var enemies = All<Components.EnemyComponent>().Keys.Where(e => !All<Components.BossComponent>().ContainsKey(e) && Position(e).Y > clearBelow);
                 var bullets = All<Components.BulletComponent>().Where(b => b.Value.damages == Components.Damages.Player).Select(b => b.Key);
                 foreach (var entity in enemies.Concat(bullets).ToList()) Game.world.state.Destroy(entity);
                 Frames(1, keys);

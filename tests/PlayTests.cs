@@ -87,6 +87,40 @@ namespace Shmup.Tests
         }
 
         [Fact]
+        public void AfterFourBossesEveryKindComesMovesDownAndTheShootersFire()
+        {
+            using var play = Play.Run();
+            for (var k = 0; k < 4; k++) BossTests.Kill(play, BossTests.Summon(play));
+            var kinds = new Dictionary<string, System.Func<Entity, bool>>
+            {
+                ["fish"] = e => play.All<FishComponent>().ContainsKey(e), ["tibia"] = e => play.All<TibiaComponent>().ContainsKey(e),
+                ["tulip"] = e => play.All<TulipComponent>().ContainsKey(e), ["daffodil"] = e => play.All<DaffodilComponent>().ContainsKey(e),
+                ["knife"] = e => play.All<KnifeComponent>().ContainsKey(e), ["crown"] = e => play.All<CrownComponent>().ContainsKey(e),
+                ["star"] = e => play.All<StarComponent>().ContainsKey(e), ["ouroboros"] = e => play.All<OuroborosComponent>().ContainsKey(e),
+                ["tetrahedron"] = e => play.All<TetrahedronComponent>().ContainsKey(e), ["octahedron"] = e => play.All<OctahedronComponent>().ContainsKey(e),
+            };
+            play.clearBelow = 280;
+            play.Calm(1);
+            for (var i = 0; i < 100; i++) play.Send(new CreateEnemyMessage());
+            play.Calm(1);
+            var start = play.All<EnemyComponent>().Keys.ToDictionary(e => e, e => (kind: kinds.Single(k => k.Value(e)).Key, y: play.Position(e).Y));
+            Assert.Equal(kinds.Keys.OrderBy(k => k), start.Values.Select(s => s.kind).Distinct().OrderBy(k => k));
+
+            var moved = new HashSet<string>();
+            var fired = new HashSet<string>();
+            for (var i = 0; i < 180; i++)
+            {
+                play.Calm(1);
+                foreach (var (enemy, (kind, y)) in start)
+                    if (!play.All<EnemyComponent>().ContainsKey(enemy) || (kinds[kind](enemy) && play.Position(enemy).Y > y + 20)) moved.Add(kind);
+                foreach (var bullet in play.All<BulletComponent>().Values.Where(b => start.ContainsKey(b.owner) && kinds[start[b.owner].kind](b.owner)))
+                    fired.Add(start[bullet.owner].kind);
+            }
+            Assert.Equal(kinds.Keys.OrderBy(k => k), moved.OrderBy(k => k));
+            Assert.Superset(new HashSet<string> { "tulip", "crown", "ouroboros" }, fired);
+        }
+
+        [Fact]
         public void BulletsHitFlickerAndKillAnEnemyForBloodSoundAndScore()
         {
             using var play = Play.Run();
