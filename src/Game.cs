@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -144,7 +145,7 @@ namespace Shmup
                     doc.Load(xml);
                     // A frames of 0 here would make AmmoRenderer's frame modulo divide by zero.
                     var frames = Convert.ToInt32(doc.GetElementsByTagName("frames").Item(0).InnerText);
-                    var frametime = (float) Convert.ToDouble(doc.GetElementsByTagName("frametime").Item(0).InnerText);
+                    var frametime = (float) Convert.ToDouble(doc.GetElementsByTagName("frametime").Item(0).InnerText, CultureInfo.InvariantCulture);
                     sprites.Add(filename, (texture, frames, frametime));
                 }
                 else

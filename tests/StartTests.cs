@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -22,6 +23,26 @@ namespace Shmup.Tests
             // The white letters of the title, and of the three buttons, on the render target.
             Assert.True(Play.Pixels(Color.White, new Rectangle(0, 20, 300, 60)) > 100);
             Assert.True(Play.Pixels(Color.White, new Rectangle(0, 200, 300, 100)) > 200);
+        }
+
+        [Fact]
+        public void ASpriteXmlFrameTimeReadsTheSameUnderACommaDecimalCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            var xml = Path.Join(System.AppContext.BaseDirectory, "Content/sprites/player.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(xml));
+            File.WriteAllText(xml, "<sprite><frames>1</frames><frametime>0.25</frametime></sprite>");
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                using var play = new Play();
+                Assert.Equal(0.25f, Game.GetSprite("player").frameTime);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                File.Delete(xml);
+            }
         }
     }
 }
