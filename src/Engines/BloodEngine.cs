@@ -78,8 +78,9 @@ namespace Shmup.Engines
                     {
                         newBlood.velocity = Vector2.Zero;
                         // Inside that range, any fall speed is discarded and the drop moves
-                        // straight at the player at 512.
-                        newBlood.velocity = Vector2.Normalize(playerT.transform.Position - transform.transform.Position) * 512f;
+                        // straight at the player at 512, or stays put if it is already on them.
+                        if (playerT.transform.Position - transform.transform.Position != Vector2.Zero)
+                            newBlood.velocity = Vector2.Normalize(playerT.transform.Position - transform.transform.Position) * 512f;
                     }
                 }
 

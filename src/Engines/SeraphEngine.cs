@@ -78,8 +78,8 @@ namespace Shmup.Engines
                 {
                     fireTimer = 0;
                     var (tex, frames, frameTime) = Game.GetSprite("enemy-bullet");
-                    // The volley size is drawn with RNG.GetInt between minBullets and maxBullets.
-                    var i = RNG.GetInt(minBullets, maxBullets);
+                    // The volley size is drawn with RNG.GetIntInclusive from minBullets to maxBullets.
+                    var i = RNG.GetIntInclusive(minBullets, maxBullets);
                     // The whole volley shares one random base angle. Each bullet then fans out
                     // around it in the same alternating pattern the player uses.
                     var dir = Vector2.UnitY + Vector2.UnitX * RNG.GetFloat(-3, 3);

@@ -208,7 +208,7 @@ namespace Shmup.Engines
                     case 3:
                         // Base direction points down with a random sideways slant of up to ±3.
                         var direction = System.Numerics.Vector2.UnitY + System.Numerics.Vector2.UnitX * RNG.GetFloat(-3, 3);
-                        var bullets = RNG.GetInt(minSeraphBullets, maxSeraphBullets);
+                        var bullets = RNG.GetIntInclusive(minSeraphBullets, maxSeraphBullets);
 
                         for (int i = 0; i < bullets; ++i)
                         {

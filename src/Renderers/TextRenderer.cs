@@ -86,15 +86,15 @@ namespace Shmup.Renderers
                     position.Y = transform.transform.Position.Y + i*thisLine.Y;
                     var origin = new Vector2(thisLine.X / 2f, thisLine.Y / 2f);
 
-                    Game.spriteBatch.DrawString(font, line, position + new Vector2(offset*scale.X, offset*scale.Y), Color.Black, 0f, origin, scale, SpriteEffects.None, 1f);
-                    Game.spriteBatch.DrawString(font, line, position + new Vector2(-offset*scale.X, offset*scale.Y), Color.Black, 0f, origin, scale, SpriteEffects.None, 1f);
-                    Game.spriteBatch.DrawString(font, line, position + new Vector2(-offset*scale.X, -offset*scale.Y), Color.Black, 0f, origin, scale, SpriteEffects.None, 1f);
-                    Game.spriteBatch.DrawString(font, line, position + new Vector2(offset*scale.X, -offset*scale.Y), Color.Black, 0f, origin, scale, SpriteEffects.None, 1f);
+                    Game.spriteBatch.DrawString(font, line, position + new Vector2(offset*scale.X, offset*scale.Y), Color.Black, transform.transform.Rotation, origin, scale, SpriteEffects.None, 1f);
+                    Game.spriteBatch.DrawString(font, line, position + new Vector2(-offset*scale.X, offset*scale.Y), Color.Black, transform.transform.Rotation, origin, scale, SpriteEffects.None, 1f);
+                    Game.spriteBatch.DrawString(font, line, position + new Vector2(-offset*scale.X, -offset*scale.Y), Color.Black, transform.transform.Rotation, origin, scale, SpriteEffects.None, 1f);
+                    Game.spriteBatch.DrawString(font, line, position + new Vector2(offset*scale.X, -offset*scale.Y), Color.Black, transform.transform.Rotation, origin, scale, SpriteEffects.None, 1f);
 
-                    Game.spriteBatch.DrawString(font, line, position + new Vector2(offset*scale.X, 0f*scale.Y), Color.Black, 0f, origin, scale, SpriteEffects.None, 1f);
-                    Game.spriteBatch.DrawString(font, line, position + new Vector2(-offset*scale.X, 0f*scale.Y), Color.Black, 0f, origin, scale, SpriteEffects.None, 1f);
-                    Game.spriteBatch.DrawString(font, line, position + new Vector2(0f*scale.X, -offset*scale.Y), Color.Black, 0f, origin, scale, SpriteEffects.None, 1f);
-                    Game.spriteBatch.DrawString(font, line, position + new Vector2(0f*scale.X, offset*scale.Y), Color.Black, 0f, origin, scale, SpriteEffects.None, 1f);
+                    Game.spriteBatch.DrawString(font, line, position + new Vector2(offset*scale.X, 0f*scale.Y), Color.Black, transform.transform.Rotation, origin, scale, SpriteEffects.None, 1f);
+                    Game.spriteBatch.DrawString(font, line, position + new Vector2(-offset*scale.X, 0f*scale.Y), Color.Black, transform.transform.Rotation, origin, scale, SpriteEffects.None, 1f);
+                    Game.spriteBatch.DrawString(font, line, position + new Vector2(0f*scale.X, -offset*scale.Y), Color.Black, transform.transform.Rotation, origin, scale, SpriteEffects.None, 1f);
+                    Game.spriteBatch.DrawString(font, line, position + new Vector2(0f*scale.X, offset*scale.Y), Color.Black, transform.transform.Rotation, origin, scale, SpriteEffects.None, 1f);
 
                     // The white pass is drawn after the outline so it sits on top.
                     Game.spriteBatch.DrawString(font, line, position, Color.White, transform.transform.Rotation, origin, scale, SpriteEffects.None, 1f);
