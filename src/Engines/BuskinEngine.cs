@@ -19,15 +19,15 @@ namespace Shmup.Engines
         {
             foreach (var msg in ReadMessages<CreateBuskinMessage>())
             {
-                var (buskin, frames, theTime) = Game.GetSprite("buskin");
+                var (texture, frames, frameTime) = Game.GetSprite("buskin");
 
                 // This is the width of one frame in the sprite strip.
-                int width = (int)((float)buskin.Width / (float)frames);
+                int width = (int)((float)texture.Width / (float)frames);
 
                 CreateSpriteMessage csm;
                 csm.color = Color.White;
                 csm.entity = msg.entity;
-                csm.texture = buskin;
+                csm.texture = texture;
                 // X is picked at random with a margin of four frame widths on each side, and the
                 // Buskin starts two texture heights above the screen.
                 csm.position = new MoonTools.Core.Structs.Position2D((float)RNG.GetInt(width * 4, Game.renderTarget.Width - width * 4), -csm.texture.Height * 2);
@@ -36,7 +36,7 @@ namespace Shmup.Engines
                 csm.layer = 1;
                 csm.frame = 0;
                 csm.frames = frames;
-                csm.frameTime = theTime;
+                csm.frameTime = frameTime;
                 csm.render = true;
 
                 SendMessage(csm);

@@ -99,17 +99,17 @@ namespace Shmup.Engines
 							break;
 						case 1:
                             // Tibia (boss 0->)
-                            CreateTibiaMessage tibiaComponent = new CreateTibiaMessage() { entity = entity };
+                            CreateTibiaMessage tibiaMessage = new CreateTibiaMessage() { entity = entity };
 							enemy = new EnemyComponent(5);
-							SendMessage(tibiaComponent);
+							SendMessage(tibiaMessage);
 							foundEnemy = true;
 							break;
 						case 2:
                             // Tulip (boss 1->)
                             if (bossesKilled >= 1)
 							{
-								CreateTulipMessage tulipComponent = new CreateTulipMessage() { entity = entity };
-								SendMessage(tulipComponent);
+								CreateTulipMessage tulipMessage = new CreateTulipMessage() { entity = entity };
+								SendMessage(tulipMessage);
 								enemy = new EnemyComponent(8);
 								foundEnemy = true;
 							}
@@ -118,8 +118,8 @@ namespace Shmup.Engines
                             // Daffodil (boss 1->)
                             if (bossesKilled >= 1)
 							{
-								CreateDaffodilMessage daffodilComponent = new CreateDaffodilMessage() { entity = entity };
-								SendMessage(daffodilComponent);
+								CreateDaffodilMessage daffodilMessage = new CreateDaffodilMessage() { entity = entity };
+								SendMessage(daffodilMessage);
 								enemy = new EnemyComponent(6);
 								foundEnemy = true;
 							}
@@ -128,8 +128,8 @@ namespace Shmup.Engines
                             // Knife (boss 2->)
                             if (bossesKilled >= 2)
 							{
-								CreateKnifeMessage knifeComponent = new CreateKnifeMessage() { entity = entity };
-								SendMessage(knifeComponent);
+								CreateKnifeMessage knifeMessage = new CreateKnifeMessage() { entity = entity };
+								SendMessage(knifeMessage);
 								enemy = new EnemyComponent(10);
 								foundEnemy = true;
 							}
@@ -138,8 +138,8 @@ namespace Shmup.Engines
                             // Crown (boss 2->)
                             if (bossesKilled >= 2)
 							{
-								CreateCrownMessage crownComponent = new CreateCrownMessage() { entity = entity };
-								SendMessage(crownComponent);
+								CreateCrownMessage crownMessage = new CreateCrownMessage() { entity = entity };
+								SendMessage(crownMessage);
 								enemy = new EnemyComponent(14);
 								foundEnemy = true;
 							}
@@ -148,8 +148,8 @@ namespace Shmup.Engines
                             // Star (boss 3->)
                             if (bossesKilled >= 3)
 							{
-								CreateStarMessage starComponent = new CreateStarMessage() { entity = entity };
-								SendMessage(starComponent);
+								CreateStarMessage starMessage = new CreateStarMessage() { entity = entity };
+								SendMessage(starMessage);
 								enemy = new EnemyComponent(16);
 								foundEnemy = true;
 							}
@@ -158,8 +158,8 @@ namespace Shmup.Engines
                             // Ouroboros (boss 3->)
                             if (bossesKilled >= 3)
 							{
-								CreateOuroborosMessage ouroborosComponent = new CreateOuroborosMessage() { entity = entity };
-								SendMessage(ouroborosComponent);
+								CreateOuroborosMessage ouroborosMessage = new CreateOuroborosMessage() { entity = entity };
+								SendMessage(ouroborosMessage);
 								enemy = new EnemyComponent(20);
 								foundEnemy = true;
 							}
@@ -168,8 +168,8 @@ namespace Shmup.Engines
                             // Tetrahedron (boss 4->)
                             if (bossesKilled >= 4)
 							{
-								CreateTetrahedronMessage tetrahedronComponent = new CreateTetrahedronMessage() { entity = entity };
-								SendMessage(tetrahedronComponent);
+								CreateTetrahedronMessage tetrahedronMessage = new CreateTetrahedronMessage() { entity = entity };
+								SendMessage(tetrahedronMessage);
 								enemy = new EnemyComponent(24);
 								foundEnemy = true;
 							}
@@ -178,8 +178,8 @@ namespace Shmup.Engines
                             // Octahedron (boss 4->)
                             if (bossesKilled >= 4)
 							{
-								CreateOctahedronMessage octahedronComponent = new CreateOctahedronMessage() { entity = entity };
-								SendMessage(octahedronComponent);
+								CreateOctahedronMessage octahedronMessage = new CreateOctahedronMessage() { entity = entity };
+								SendMessage(octahedronMessage);
 								enemy = new EnemyComponent(30);
 								foundEnemy = true;
 							}

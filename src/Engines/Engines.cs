@@ -624,12 +624,12 @@ namespace Shmup.Engines
                     render = true
                 });
 
-                var tetrahedron = new TibiaComponent()
+                var tibia = new TibiaComponent()
                 {
                     speed = RNG.GetFloat(100, 200)
                 };
 
-                SetComponent(m.entity, tetrahedron);
+                SetComponent(m.entity, tibia);
             }
             
             foreach (var (tibia, entity) in ReadComponentsIncludingEntity<TibiaComponent>())

@@ -98,12 +98,12 @@ namespace Shmup.Engines
                         //play button
                         Entity p = CreateEntity();
                         SetComponent(p, new PlayButtonComponent());
-                        Vector2 font = Game.bigFont.MeasureString("PLAY");
+                        Vector2 playSize = Game.bigFont.MeasureString("PLAY");
                         CreateTextMessage playText = new CreateTextMessage
                         {
                             text = retry ? "TRY AGAIN" : "PLAY",
                             entity = p,
-                            position = new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 2f + font.Y),
+                            position = new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 2f + playSize.Y),
                             font = Game.bigFont
                         };
                         if (SomeComponent<VictoryComponent>())
@@ -114,11 +114,11 @@ namespace Shmup.Engines
                         //option button
                         Entity o = CreateEntity();
                         SetComponent(o, new OptionsButtonComponent());
-                        Vector2 font2 = Game.bigFont.MeasureString("OPTIONS");
+                        Vector2 optionsSize = Game.bigFont.MeasureString("OPTIONS");
                         SendMessage(new CreateTextMessage
                         {
                             entity = o,
-                            position = new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 2f + font.Y + font2.Y),
+                            position = new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 2f + playSize.Y + optionsSize.Y),
                             text = "OPTIONS",
                             font = Game.bigFont
                         });
@@ -126,12 +126,12 @@ namespace Shmup.Engines
                         //quit button
                         Entity q = CreateEntity();
                         SetComponent(q, new QuitButtonComponent());
-                        Vector2 font3 = Game.bigFont.MeasureString("QUIT");
+                        Vector2 quitSize = Game.bigFont.MeasureString("QUIT");
                         SendMessage(new CreateTextMessage
                         {
                             text = "QUIT",
                             entity = q,
-                            position = new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 2f + font.Y + font2.Y + font3.Y),
+                            position = new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 2f + playSize.Y + optionsSize.Y + quitSize.Y),
                             font = Game.bigFont
                         });
                         // Creation is queued through messages, so the transforms and text the

@@ -116,9 +116,9 @@ namespace Shmup.Engines
                 else
                 {
                     var kstate = Keyboard.GetState();
-                    var bkeys = kstate.GetPressedKeys();
+                    var pressedKeys = kstate.GetPressedKeys();
                     var bstate = GamePad.GetState(PlayerIndex.One);
-                    var bbuttons = ((Buttons[])Enum.GetValues(typeof(Buttons))).Cast<Buttons>().Where(b => bstate.IsButtonDown(b));
+                    var pressedButtons = ((Buttons[])Enum.GetValues(typeof(Buttons))).Cast<Buttons>().Where(b => bstate.IsButtonDown(b));
                     // Held entries drop out once released, so a key or button only becomes
                     // bindable again after it has been let go and pressed anew.
                     keysHeld = keysHeld.Where(k => kstate.IsKeyDown(k)).ToList();
@@ -135,21 +135,21 @@ namespace Shmup.Engines
                     // A new key takes priority over a gamepad button in the same frame. Only the
                     // first pressed key or button is considered; if it is still held, nothing is
                     // bound even if another fresh one is down.
-                    if (bkeys.Count() > 0 && keysHeld.Contains(bkeys.First()) == false)
+                    if (pressedKeys.Count() > 0 && keysHeld.Contains(pressedKeys.First()) == false)
                     {
-                        options.bindings[action] = (bkeys.First(), boundButton);
+                        options.bindings[action] = (pressedKeys.First(), boundButton);
                         actionIndex++;
                         // Everything pressed this frame is marked held, so one physical press
                         // binds exactly one action rather than sweeping through several.
-                        keysHeld = keysHeld.Union(bkeys).ToList();
-                        buttonsHeld = buttonsHeld.Union(bbuttons).ToList();
+                        keysHeld = keysHeld.Union(pressedKeys).ToList();
+                        buttonsHeld = buttonsHeld.Union(pressedButtons).ToList();
                     }
-                    else if (bbuttons.Count() > 0 && buttonsHeld.Contains(bbuttons.First()) == false)
+                    else if (pressedButtons.Count() > 0 && buttonsHeld.Contains(pressedButtons.First()) == false)
                     {
-                        options.bindings[action] = (boundKey, bbuttons.First());
+                        options.bindings[action] = (boundKey, pressedButtons.First());
                         actionIndex++;
-                        keysHeld = keysHeld.Union(bkeys).ToList();
-                        buttonsHeld = buttonsHeld.Union(bbuttons).ToList();
+                        keysHeld = keysHeld.Union(pressedKeys).ToList();
+                        buttonsHeld = buttonsHeld.Union(pressedButtons).ToList();
                     }
 
                     if (actionIndex >= options.bindings.Keys.Count)
@@ -166,11 +166,11 @@ namespace Shmup.Engines
                 // order must match the switch below and the layout built on open.
                 choiceIndex = Math.Clamp(choiceIndex, 0, 4);
 
-                var (_2, musicButtonEntity) = ReadComponentIncludingEntity<MusicVolumeButtonComponent>();
-                var (_3, sfxButtonEntity) = ReadComponentIncludingEntity<SfxVolumeButtonComponent>();
-                var (_4, controlsButtonEntity) = ReadComponentIncludingEntity<ControlsButtonComponent>();
-                var (_5, backButtonEntity) = ReadComponentIncludingEntity<BackButtonComponent>();
-                var (_6, fullscreenComponent) = ReadComponentIncludingEntity<FullscreenButtonComponent>();
+                var (_, musicButtonEntity) = ReadComponentIncludingEntity<MusicVolumeButtonComponent>();
+                var (_, sfxButtonEntity) = ReadComponentIncludingEntity<SfxVolumeButtonComponent>();
+                var (_, controlsButtonEntity) = ReadComponentIncludingEntity<ControlsButtonComponent>();
+                var (_, backButtonEntity) = ReadComponentIncludingEntity<BackButtonComponent>();
+                var (_, fullscreenButtonEntity) = ReadComponentIncludingEntity<FullscreenButtonComponent>();
 
                 // Pulses between 1 and 1.25 at four radians per second; e.g. at 0.39 s, sin(1.57)
                 // is about 1, giving 1.25.
@@ -182,7 +182,7 @@ namespace Shmup.Engines
                 SendMessage(new SetScaleMessage(sfxButtonEntity, Vector2.One));
                 SendMessage(new SetScaleMessage(controlsButtonEntity, Vector2.One));
                 SendMessage(new SetScaleMessage(backButtonEntity, Vector2.One));
-                SendMessage(new SetScaleMessage(fullscreenComponent, Vector2.One));
+                SendMessage(new SetScaleMessage(fullscreenButtonEntity, Vector2.One));
 
                 switch (choiceIndex)
                 {
@@ -193,7 +193,7 @@ namespace Shmup.Engines
                         SendMessage(new SetScaleMessage(sfxButtonEntity, Vector2.One * scaleUp));
                         break;
                     case 2:
-                        SendMessage(new SetScaleMessage(fullscreenComponent, Vector2.One * scaleUp));
+                        SendMessage(new SetScaleMessage(fullscreenButtonEntity, Vector2.One * scaleUp));
                         break;
                     case 3:
                         SendMessage(new SetScaleMessage(controlsButtonEntity, Vector2.One * scaleUp));
@@ -226,28 +226,28 @@ namespace Shmup.Engines
                 // Rows are stacked downward from a fifth of the screen height, each offset by 1.5
                 // times the big-font height of its label, although the labels are drawn with the
                 // small font.
-                var textsize = Game.bigFont.MeasureString("MUSIC: ") * spacing;
-                SendMessage(new CreateTextMessage(musicButton, Game.smallFont, $"MUSIC: {options.musicVolume}", new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 5f + textsize.Y)));
+                var musicSize = Game.bigFont.MeasureString("MUSIC: ") * spacing;
+                SendMessage(new CreateTextMessage(musicButton, Game.smallFont, $"MUSIC: {options.musicVolume}", new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 5f + musicSize.Y)));
 
                 var sfxButton = CreateEntity();
                 SetComponent(sfxButton, new SfxVolumeButtonComponent());
-                var textsize2 = Game.bigFont.MeasureString("SFX: ") * spacing;
-                SendMessage(new CreateTextMessage(sfxButton, Game.smallFont, $"SFX: {options.sfxVolume}", new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 5f + textsize.Y + textsize2.Y)));
+                var sfxSize = Game.bigFont.MeasureString("SFX: ") * spacing;
+                SendMessage(new CreateTextMessage(sfxButton, Game.smallFont, $"SFX: {options.sfxVolume}", new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 5f + musicSize.Y + sfxSize.Y)));
 
                 var fsButton = CreateEntity();
                 SetComponent(fsButton, new FullscreenButtonComponent());
-                var textsize4 = Game.bigFont.MeasureString("TOGGLE FULLSCREEN") * spacing;
-                SendMessage(new CreateTextMessage(fsButton, Game.smallFont, $"TOGGLE FULLSCREEN", new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 5f + textsize.Y + textsize2.Y + textsize4.Y)));
+                var fullscreenSize = Game.bigFont.MeasureString("TOGGLE FULLSCREEN") * spacing;
+                SendMessage(new CreateTextMessage(fsButton, Game.smallFont, $"TOGGLE FULLSCREEN", new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 5f + musicSize.Y + sfxSize.Y + fullscreenSize.Y)));
 
                 var controlsButton = CreateEntity();
                 SetComponent(controlsButton, new ControlsButtonComponent());
-                var textsize3 = Game.bigFont.MeasureString("CONTROLS") * spacing;
-                SendMessage(new CreateTextMessage(controlsButton, Game.smallFont, $"REBIND CONTROLS", new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 5f + textsize.Y + textsize2.Y + textsize4.Y + textsize3.Y)));
+                var controlsSize = Game.bigFont.MeasureString("CONTROLS") * spacing;
+                SendMessage(new CreateTextMessage(controlsButton, Game.smallFont, $"REBIND CONTROLS", new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 5f + musicSize.Y + sfxSize.Y + fullscreenSize.Y + controlsSize.Y)));
 
                 var backButton = CreateEntity();
                 SetComponent(backButton, new BackButtonComponent());
-                var textsize5 = Game.bigFont.MeasureString("BACK") * spacing;
-                SendMessage(new CreateTextMessage(backButton, Game.smallFont, $"BACK", new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 5f + textsize.Y + textsize2.Y + textsize4.Y + textsize3.Y + textsize5.Y)));
+                var backSize = Game.bigFont.MeasureString("BACK") * spacing;
+                SendMessage(new CreateTextMessage(backButton, Game.smallFont, $"BACK", new Position2D(Game.renderTarget.Width / 2, Game.renderTarget.Height / 5f + musicSize.Y + sfxSize.Y + fullscreenSize.Y + controlsSize.Y + backSize.Y)));
 
                 //cache indices
                 choiceIndex = 0;

@@ -25,10 +25,10 @@ namespace Shmup.Engines
                 var sprite = Game.GetSprite("ouroboros");
                 // This is the width of one frame; the spawn x keeps four frame widths of margin
                 // from each screen edge.
-                var xFrames = (int)(sprite.sheet.Width / (float)sprite.frames);
+                var frameWidth = (int)(sprite.sheet.Width / (float)sprite.frames);
                 SendMessage(new CreateSpriteMessage(message.entity,
                     sprite.sheet,
-                    new Position2D(RNG.GetInt(xFrames * 4, Game.renderTarget.Width - (xFrames * 4)),
+                    new Position2D(RNG.GetInt(frameWidth * 4, Game.renderTarget.Width - (frameWidth * 4)),
                         -sprite.sheet.Height * 2),
                     Color.White, 1, frames: sprite.frames, frameTime: sprite.frameTime));
                 // Each enemy gets a random speed of 75 to 200, a stop height between one eleventh
@@ -39,8 +39,8 @@ namespace Shmup.Engines
 
             foreach (var (ouroboros, entity) in ReadComponentsIncludingEntity<OuroborosComponent>())
             {
-                var xeno = ouroboros;
-                xeno.timer += (float)dt;
+                var newOuroboros = ouroboros;
+                newOuroboros.timer += (float)dt;
                 // The entity ID phase offset makes enemies spawned together sway out of step with
                 // one another.
                 var oscillation = MathF.Sin((float)Game.gameTime.TotalGameTime.TotalSeconds * ouroboros.speed * (float)dt + 1f / entity.ID);
@@ -59,9 +59,9 @@ namespace Shmup.Engines
                 // fire until a player exists.
                 if (SomeComponent<PlayerComponent>())
                 {
-                    if (xeno.timer >= xeno.fireDelay)
+                    if (newOuroboros.timer >= newOuroboros.fireDelay)
                     {
-                        xeno.timer = 0;
+                        newOuroboros.timer = 0;
                         var (_, playerEntity) = ReadComponentIncludingEntity<PlayerComponent>();
                         var playerTransform = GetComponent<TransformComponent>(playerEntity);
                         var vector = playerTransform.transform.Position - transform.transform.Position;
@@ -84,7 +84,7 @@ namespace Shmup.Engines
                                     x, y), 150, bulletTexture, frames: bulletFrames, frameTime: bulletFrameTime));
                         }
                     }
-                    SetComponent(entity, xeno);
+                    SetComponent(entity, newOuroboros);
                 }
             }
         }

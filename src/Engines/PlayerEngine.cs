@@ -93,8 +93,8 @@ namespace Shmup.Engines
                 }
 
                 //bombs
-                var (bombsex, bombsframes, bombstime) = Game.GetSprite("bomb");
-                var width2 = bombsex.Width / bombsframes;
+                var (bombstex, bombsframes, bombstime) = Game.GetSprite("bomb");
+                var width2 = bombstex.Width / bombsframes;
                 // Bomb icons stack upward from the bottom-right corner. Index i matches the bomb
                 // count after spending, so the topmost icon is removed first.
                 for (var i = 0; i < newPlayer.bombs; i++)
@@ -103,8 +103,8 @@ namespace Shmup.Engines
                     SendMessage(new CreateSpriteMessage(
                         bombentity,
                         new MoonTools.Core.Structs.Position2D(
-                            Game.renderTarget.Width - bombsex.Width / 4f, Game.renderTarget.Height - (i * (bombsex.Height + bombsex.Height / 4f) + bombsex.Height / 2f)),
-                            bombsex, Vector2.One, frame: 0, frames: bombsframes, frameTime: bombstime, layer: 2));
+                            Game.renderTarget.Width - bombstex.Width / 4f, Game.renderTarget.Height - (i * (bombstex.Height + bombstex.Height / 4f) + bombstex.Height / 2f)),
+                            bombstex, Vector2.One, frame: 0, frames: bombsframes, frameTime: bombstime, layer: 2));
                     SetComponent(bombentity, new BombComponent(i));
                 }
 
@@ -233,16 +233,16 @@ namespace Shmup.Engines
                 else if (msg.powerupType == PowerupType.Bomb)
                 {
                     // bombs
-                    var (bombsex, bombsframes, bombstime) = Game.GetSprite("bomb");
-                    var width2 = bombsex.Width / bombsframes;
+                    var (bombstex, bombsframes, bombstime) = Game.GetSprite("bomb");
+                    var width2 = bombstex.Width / bombsframes;
 
                     var newbombindex = player.bombs;
                     var bombentity = CreateEntity();
                     SendMessage(new CreateSpriteMessage(
                         bombentity,
                             new MoonTools.Core.Structs.Position2D(
-                            Game.renderTarget.Width - bombsex.Width / 4f, Game.renderTarget.Height - (newbombindex * (bombsex.Height + bombsex.Height / 4f) + bombsex.Height / 2f)),
-                            bombsex, Vector2.One, frame: 0, frames: bombsframes, frameTime: bombstime, layer: 2));
+                            Game.renderTarget.Width - bombstex.Width / 4f, Game.renderTarget.Height - (newbombindex * (bombstex.Height + bombstex.Height / 4f) + bombstex.Height / 2f)),
+                            bombstex, Vector2.One, frame: 0, frames: bombsframes, frameTime: bombstime, layer: 2));
                     SetComponent(bombentity, new BombComponent(newbombindex));
 
                     player.bombs++;

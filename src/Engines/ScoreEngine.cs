@@ -48,30 +48,30 @@ namespace Shmup.Engines
             // The score entity may not exist yet, and then change messages this frame are dropped.
             if (!SomeComponent<ScoreComponent>()) return;
 
-            var (score2, entity2) = ReadComponentIncludingEntity<ScoreComponent>();
+            var (current, scoreEntity) = ReadComponentIncludingEntity<ScoreComponent>();
             foreach (var msg in ReadMessages<ChangeScoreMessage>())
             {
-                score2.score += msg.amount;
+                current.score += msg.amount;
             }
 
             // update score text
-            var score2Text = new UpdateTextMessage();
-            score2Text.entity = entity2;
-            score2Text.text = score2.score.ToString();
+            var scoreText = new UpdateTextMessage();
+            scoreText.entity = scoreEntity;
+            scoreText.text = current.score.ToString();
 
-            SendMessage(score2Text);
+            SendMessage(scoreText);
 
             // update position
-            var textSize = Game.smallFont.MeasureString(score2Text.text);
+            var textSize = Game.smallFont.MeasureString(scoreText.text);
             // The text is re-centred each frame because its width grows with the digit count. The
             // 8 adds a left margin.
-            var update = new SetPositionMessage { entity = entity2, position = new MoonTools.Core.Structs.Position2D(textSize.X / 2f + 8, textSize.Y / 2f) };
+            var update = new SetPositionMessage { entity = scoreEntity, position = new MoonTools.Core.Structs.Position2D(textSize.X / 2f + 8, textSize.Y / 2f) };
             SendMessage(update);
 
 
 
             // ScoreComponent is a value copy and must be stored back for the additions to persist.
-            SetComponent(entity2, score2);
+            SetComponent(scoreEntity, current);
         }
     }
 }

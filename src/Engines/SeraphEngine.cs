@@ -79,27 +79,27 @@ namespace Shmup.Engines
                     fireTimer = 0;
                     var (tex, frames, frameTime) = Game.GetSprite("enemy-bullet");
                     // The volley size is drawn with RNG.GetIntInclusive from minBullets to maxBullets.
-                    var i = RNG.GetIntInclusive(minBullets, maxBullets);
+                    var bullets = RNG.GetIntInclusive(minBullets, maxBullets);
                     // The whole volley shares one random base angle. Each bullet then fans out
                     // around it in the same alternating pattern the player uses.
                     var dir = Vector2.UnitY + Vector2.UnitX * RNG.GetFloat(-3, 3);
 
-                    for (var j = 0; j < i; j++)
+                    for (var j = 0; j < bullets; j++)
                     {
-                        var direz = dir;
-                        if (i % 2 == 0)
+                        var bulletDirection = dir;
+                        if (bullets % 2 == 0)
                         {
-                            direz.X += j > 0 ? ((float)j / i) * (j % 2 == 0 ? -1 : 1) : 0;
+                            bulletDirection.X += j > 0 ? ((float)j / bullets) * (j % 2 == 0 ? -1 : 1) : 0;
                         }
                         else
                         {
-                            direz.X += j > 0 ? ((float)(j % 2 == 0 ? j - 1 : j) / i) * (j % 2 == 0 ? -1 : 1) : 0;
+                            bulletDirection.X += j > 0 ? ((float)(j % 2 == 0 ? j - 1 : j) / bullets) * (j % 2 == 0 ? -1 : 1) : 0;
                         }
                         SendMessage(new CreateBulletMessage
                         {
                             owner = entity,
                             damages = Damages.Player,
-                            direction = Vector2.Normalize(direz),
+                            direction = Vector2.Normalize(bulletDirection),
                             position = transform.transform.Position,
                             speed = 100,
                             sprite = tex,

@@ -184,8 +184,8 @@ namespace Shmup.Engines
 
                         // Integer division: radius 8 gives 4 bullets and radius 32 gives 16,
                         // spaced evenly on a circle that all fly toward the player.
-                        var a2 = MathF.PI * 2 / ((radius / 2));
-                        for (var angle = 0.0f; angle < MathF.PI * 2; angle += a2)
+                        var angleInc = MathF.PI * 2 / ((radius / 2));
+                        for (var angle = 0.0f; angle < MathF.PI * 2; angle += angleInc)
                         {
                             var x = (radius * MathF.Cos(angle));
                             var y = (radius * MathF.Sin(angle));

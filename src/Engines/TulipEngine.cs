@@ -26,13 +26,13 @@ namespace Shmup.Engines
             {
                 var (sprite, frames, frameTime) = Game.GetSprite("enemy-tulip");
                 // Width of a single animation frame; frames of 0 gives division by zero.
-                var fWidth = (int)(sprite.Width / (float)(frames));
+                var frameWidth = (int)(sprite.Width / (float)(frames));
                 var spriteMessage = new CreateSpriteMessage
                 {
                     color = Microsoft.Xna.Framework.Color.White,
                     entity = createMessage.entity,
                     texture = sprite,
-                    position = new Position2D(RNG.GetInt(fWidth * 4, Game.renderTarget.Width - fWidth * 4), -sprite.Height * 2),
+                    position = new Position2D(RNG.GetInt(frameWidth * 4, Game.renderTarget.Width - frameWidth * 4), -sprite.Height * 2),
                     scale = System.Numerics.Vector2.One,
                     layer = 1,
                     frame = 0,
