@@ -22,7 +22,7 @@ namespace Shmup.Engines
                 var (texture, frames, frameTime) = Game.GetSprite("buskin");
 
                 // This is the width of one frame in the sprite strip.
-                int width = (int)((float)texture.Width / (float)frames);
+                int width = (int)(texture.Width / (float)frames);
 
                 CreateSpriteMessage csm;
                 csm.color = Color.White;
@@ -30,7 +30,7 @@ namespace Shmup.Engines
                 csm.texture = texture;
                 // X is picked at random with a margin of four frame widths on each side, and the
                 // Buskin starts two texture heights above the screen.
-                csm.position = new MoonTools.Core.Structs.Position2D((float)RNG.GetInt(width * 4, Game.renderTarget.Width - width * 4), -csm.texture.Height * 2);
+                csm.position = new MoonTools.Core.Structs.Position2D(RNG.GetInt(width * 4, Game.renderTarget.Width - width * 4), -csm.texture.Height * 2);
                 csm.scale = Vector2.One;
                 // Layer 1 draws the Buskin over blood and bullets, which use layer 0.
                 csm.layer = 1;

@@ -125,7 +125,6 @@ namespace Shmup.Engines
                     foreach (var simpleBullet in bullets)
                     {
                         var simpleBulletEntity = simpleBullet.Item2;
-                        var simpleBulletTransform = GetComponent<TransformComponent>(simpleBulletEntity);
 
                         SendMessage(new UpdateBulletMessage()
                         {

@@ -34,7 +34,7 @@ namespace Shmup.Engines
 				// frameWidth is one frame of the strip, so the spawn x keeps four frame widths
 				// clear of each screen edge.
 				var (texture, frames, frameTime) = Game.GetSprite("fish");
-				int frameWidth = (int)((float)texture.Width / (float)frames);
+				int frameWidth = (int)(texture.Width / (float)frames);
 
 				CreateSpriteMessage fishSprite = new CreateSpriteMessage();
 				fishSprite.color = Color.White;

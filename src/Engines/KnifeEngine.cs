@@ -35,7 +35,7 @@ namespace Shmup.Engines
 			foreach (CreateKnifeMessage message in ReadMessages<CreateKnifeMessage>())
 			{
 				var (texture, frames, frameTime) = Game.GetSprite("knife");
-				int frameWidth = (int)((float)texture.Width / (float)frames);
+				int frameWidth = (int)(texture.Width / (float)frames);
 
 				CreateSpriteMessage knifeSprite = new CreateSpriteMessage();
 				knifeSprite.color = Color.White;

@@ -37,7 +37,7 @@ namespace Shmup.Engines
                 var (texture, frameCount, frametime) = Game.GetSprite("enemy-d8");
                 // The sprite sheet is split evenly into frames, so one frame's width is the
                 // texture width divided by the frame count.
-                int width = (int)((float)texture.Width / (float)frameCount);
+                int width = (int)(texture.Width / (float)frameCount);
                 CreateSpriteMessage s = new CreateSpriteMessage
                 {
                     color = Color.White,

@@ -99,7 +99,7 @@ namespace Shmup.Engines
                             // starts, so the shoot press that opened it is not captured as the
                             // first binding.
                             keysHeld = keysHeld.Union(Keyboard.GetState().GetPressedKeys()).ToList();
-                            buttonsHeld = buttonsHeld.Union(((Buttons[])Enum.GetValues(typeof(Buttons))).Cast<Buttons>().Where(b => GamePad.GetState(PlayerIndex.One).IsButtonDown(b))).ToList();
+                            buttonsHeld = buttonsHeld.Union(((Buttons[])Enum.GetValues(typeof(Buttons))).Where(b => GamePad.GetState(PlayerIndex.One).IsButtonDown(b))).ToList();
                         }
                         else if (choiceIndex == 2 && message.action == Action.Shoot)
                         {
@@ -118,7 +118,7 @@ namespace Shmup.Engines
                     var kstate = Keyboard.GetState();
                     var pressedKeys = kstate.GetPressedKeys();
                     var bstate = GamePad.GetState(PlayerIndex.One);
-                    var pressedButtons = ((Buttons[])Enum.GetValues(typeof(Buttons))).Cast<Buttons>().Where(b => bstate.IsButtonDown(b));
+                    var pressedButtons = ((Buttons[])Enum.GetValues(typeof(Buttons))).Where(b => bstate.IsButtonDown(b));
                     // Held entries drop out once released, so a key or button only becomes
                     // bindable again after it has been let go and pressed anew.
                     keysHeld = keysHeld.Where(k => kstate.IsKeyDown(k)).ToList();

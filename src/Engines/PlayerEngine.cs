@@ -94,7 +94,6 @@ namespace Shmup.Engines
 
                 //bombs
                 var (bombstex, bombsframes, bombstime) = Game.GetSprite("bomb");
-                var width2 = bombstex.Width / bombsframes;
                 // Bomb icons stack upward from the bottom-right corner. Index i matches the bomb
                 // count after spending, so the topmost icon is removed first.
                 for (var i = 0; i < newPlayer.bombs; i++)
@@ -234,7 +233,6 @@ namespace Shmup.Engines
                 {
                     // bombs
                     var (bombstex, bombsframes, bombstime) = Game.GetSprite("bomb");
-                    var width2 = bombstex.Width / bombsframes;
 
                     var newbombindex = player.bombs;
                     var bombentity = CreateEntity();

@@ -124,9 +124,6 @@ namespace Shmup.Engines
                         // Steps of 2π/3 place three bullets at the corners of a triangle of radius
                         // size, rotated by a random angleOffset.
                         var angleStep = MathF.PI * 2 / 3;
-                        var positions = new Position2D[3];
-
-                        int idx = 0;
                         for (var a = 0.0f; a < MathF.PI * 2; a += angleStep)
                         {
                             var posX = size * MathF.Cos(angleOffset + a);
@@ -144,10 +141,7 @@ namespace Shmup.Engines
                                 frameTime = frameTime
                             };
 
-                            // positions is filled here but never read afterwards.
-                            positions[idx] = createBulletMessage.position;
                             SendMessage(createBulletMessage);
-                            idx += 1;
                         }
                         break;
                     case 1:

@@ -26,7 +26,7 @@ namespace Shmup.Engines
             {
                 var (sprite, frames, frameTime) = Game.GetSprite("enemy-tulip");
                 // Width of a single animation frame; frames of 0 gives division by zero.
-                var frameWidth = (int)(sprite.Width / (float)(frames));
+                var frameWidth = (int)(sprite.Width / (float)frames);
                 var spriteMessage = new CreateSpriteMessage
                 {
                     color = Microsoft.Xna.Framework.Color.White,

@@ -33,7 +33,7 @@ namespace Shmup.Renderers
             Game.spriteBatch.Begin(samplerState: SamplerState.PointClamp);
             // The origin is at the bottom, so the meter grows upward from its base. Its height is
             // 96 * blood / requiredBlood; for example, 30 of 60 gives 48 px.
-            Game.spriteBatch.Draw(white16, origin: new Vector2(0f, white16.Height), destinationRectangle: new Rectangle(20, Game.renderTarget.Height-32, 16, (int)(96f * ((float)player.blood / (float)player.requiredBlood))), color: new Color(190, 38, 51));
+            Game.spriteBatch.Draw(white16, origin: new Vector2(0f, white16.Height), destinationRectangle: new Rectangle(20, Game.renderTarget.Height-32, 16, (int)(96f * ((float)player.blood / player.requiredBlood))), color: new Color(190, 38, 51));
             // The ammo bar texture is a horizontal strip of equally wide frames.
             int frameWidth = (int)((float)ammoBar.Width/ammoFrames);
             Game.spriteBatch.Draw(ammoBar, origin: new Vector2(0f, ammoBar.Height), position: new Vector2(16f, Game.renderTarget.Height-32f), sourceRectangle: new Rectangle(frameWidth * frame, 0, frameWidth, ammoBar.Height));

@@ -24,11 +24,11 @@ namespace Shmup.Renderers
 
                 // Frames sit side by side in one strip. For example, a 64 px texture with 4 frames
                 // gives 16 px frames, and frame 2 starts at x = 32.
-                int frameWidth = (int)((float)sprite.texture.Width / (float)sprite.frames);
+                int frameWidth = (int)(sprite.texture.Width / (float)sprite.frames);
 
                 Game.spriteBatch.Draw(
                         sprite.texture,
-                        position: new Vector2(transform.transform.Position.X, (float)transform.transform.Position.Y), 
+                        position: new Vector2(transform.transform.Position.X, transform.transform.Position.Y), 
                         color: sprite.color,
                         scale: new Vector2(transform.transform.Scale.X, transform.transform.Scale.Y),
                         rotation: transform.transform.Rotation,

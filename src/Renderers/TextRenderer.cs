@@ -42,8 +42,7 @@ namespace Shmup.Renderers
                 i++;
             }
 
-            str = output;
-            return str;
+            return output;
         }
         public override void Render()
         {
@@ -74,7 +73,7 @@ namespace Shmup.Renderers
 
                 Vector2 scale = new Vector2(transform.transform.Scale.X, transform.transform.Scale.Y);
 
-                Vector2 position = new Vector2(transform.transform.Position.X, (float)transform.transform.Position.Y);
+                Vector2 position = new Vector2(transform.transform.Position.X, transform.transform.Position.Y);
                 float offset = 2f;
 
                 int i = 0;
