@@ -42,7 +42,7 @@ namespace Shmup.Engines
 
 			// player stays within the screen
 			var pos = playerTransform.transform.Position.ToVector2();
-			// Offset that pushes the player back inside; for example, X = 330 on a 320-wide target
+			// Offset that pushes the player back inside; for example, X = 310 on the 300-wide target
 			// gives -10.
 			var outside = Vector2.Zero;
 			if (pos.X > Game.renderTarget.Width)
